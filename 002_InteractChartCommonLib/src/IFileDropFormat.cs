@@ -1,0 +1,25 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace InteractChartCommonLib
+{
+    /// <summary>
+    /// Supplies the data of a dropped file, one row per dictionary.
+    /// </summary>
+    public interface IFileDropFormat
+    {
+        string GetFilename();
+        List<string> GetListSubItems();
+
+        /// <summary>
+        /// The argument is expected to be one of the names from GetListSubItems.
+        /// </summary>
+        IEnumerable<IDictionary> GetData(string itemSelected);
+
+    }
+}
