@@ -20,8 +20,14 @@ namespace XLSXparsingExample
         {
             foreach (string path in args)
             {
-                // the drop:
-                IFileDropFormat fileDropped = new XLSXReader(new FileInfo(path));
+                // the drop, which skips every file whose name does not end in "xlsx":
+                FileInfo fileInfo = new FileInfo(path);
+                if (!fileInfo.Name.EndsWith("xlsx"))
+                {
+                    Console.WriteLine("{0}: skipped, no .xlsx file", fileInfo.Name);
+                    continue;
+                }
+                IFileDropFormat fileDropped = new XLSXReader(fileInfo);
                 Console.WriteLine("{0}: {1}", fileDropped.GetFilename(), String.Join(", ", fileDropped.GetListSubItems()));
 
                 // the file choice, one tab per sheet:
