@@ -650,15 +650,15 @@ namespace InteractChartLib
             PropertyInfo[] PropertyInfos = droppedDataEnumerator.Current.Item.GetType().GetProperties();
             int total = PropertyInfos.Count();
 
-            // One collection is appended per property on every drop, so _dynItemsSource keeps
-            // growing across drops, and all of its collections become series further down.
-            for (int j = 0; j < total; j++)
+            // The collections of earlier drops and builds are dropped, and one is made per Y
+            // property, so each of them becomes one series further down.
+            _dynItemsSource.Clear();
+            for (int j = 0; j < total - 1; j++)
             {
                 _dynItemsSource.Add(new ObservableCollection<Pair>());
             }
 
-            // Only the first total - 1 collections are emptied. Those are the ones indices i - 1
-            // can fill on this drop.
+            // The first total - 1 collections are the ones indices i - 1 can fill on this drop.
             for (int j = 0; j < total-1; j++)
             {
                 _dynItemsSource[j].Clear();
@@ -851,8 +851,8 @@ namespace InteractChartLib
 
             }
 
-            // The collection is also kept in _dynItemsSource, so a later drop or build will clear
-            // it.
+            // The collection is also kept in _dynItemsSource, so a later build will clear it and a
+            // later drop will let it go.
             _dynItemsSource.Add(LID);
 
             MainChartElement.Axes.Clear();
