@@ -49,6 +49,8 @@ namespace XLSXparsingLib.Tests
             pairs.Sort();
 
             Assert.Equal(new object[] { "5", "9", "10" }, pairs.Select(pair => pair.Second));
+            Assert.True(((IComparable)new Pair { First = 1d, Second = "9" }).CompareTo(new Pair { First = 2d, Second = "5" }) < 0);
+            Assert.True(((IComparable)new Pair { First = "1", Second = 0d }).CompareTo(new Pair { First = "2", Second = 0d }) < 0);
         }
 
         [Fact]

@@ -70,11 +70,11 @@ namespace InteractChartCommonLib
             if (obj is Pair)
             {
                 Pair p = (Pair)obj;
-                // First values must both be boxed doubles or the cast and CompareTo throw. The two
-                // results are added, so -1 from First and +1 from Second give 0, and the pair
-                // sorts as equal.
-                int results = ((double)this.First).CompareTo(p.First) +
-                              ComparerHelper.PairComparison(this.Second, p.Second);
+                // First decides, by the same rules as Second; Second only breaks a tie, so pairs
+                // sort by First, then by Second.
+                int results = ComparerHelper.PairComparison(this.First, p.First);
+                if (results == 0)
+                    results = ComparerHelper.PairComparison(this.Second, p.Second);
                 
                 return results;
             }
