@@ -20,9 +20,9 @@ namespace XLSXparsingExample
         {
             foreach (string path in args)
             {
-                // the drop, which skips every file whose name does not end in "xlsx":
+                // the drop, which skips every file whose name does not end in "xlsx", in any case:
                 FileInfo fileInfo = new FileInfo(path);
-                if (!fileInfo.Name.EndsWith("xlsx"))
+                if (!fileInfo.Name.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
                 {
                     Console.WriteLine("{0}: skipped, no .xlsx file", fileInfo.Name);
                     continue;

@@ -64,11 +64,12 @@ namespace DataFilesViewer
             IDataObject dataobj = dropEvent.Data;
             FileInfo[] droppedFileInfoArray = dataobj.GetData(DataFormats.FileDrop) as FileInfo[];
 
-            // The array is null when the drop is not a file list, and this loop would then throw.
+            // The array is null when the drop is not a file list, and such a drop ends here.
+            if (droppedFileInfoArray == null) return;
             foreach (FileInfo fileInfoFrontloaded in droppedFileInfoArray)
             {
-                // Case-sensitive suffix check, so a name ending in "XLSX" is skipped.
-                if (fileInfoFrontloaded.Name.EndsWith("xlsx"))
+                // Case-insensitive suffix check, so a name ending in "XLSX" is read as well.
+                if (fileInfoFrontloaded.Name.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
                 {
                     // attempting to parse the file:
                     XLSXReader xlsxConverter = new XLSXReader(fileInfoFrontloaded);
