@@ -658,12 +658,6 @@ namespace InteractChartLib
                 _dynItemsSource.Add(new ObservableCollection<Pair>());
             }
 
-            // The first total - 1 collections are the ones indices i - 1 can fill on this drop.
-            for (int j = 0; j < total-1; j++)
-            {
-                _dynItemsSource[j].Clear();
-            }
-
             object current1 = Double.NaN;
             object current2 = Double.NaN;
             double maxX = Double.NaN, minX = Double.NaN, maxY = Double.NaN, minY = Double.NaN;
