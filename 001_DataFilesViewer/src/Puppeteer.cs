@@ -33,16 +33,13 @@ namespace DataFilesViewer
             MainPage mainpage = Application.Current.RootVisual as MainPage;
             if (mainpage == null) return;
 
-            // Geting the currently selected file:
-            IFileDropFormat fileDropped;
             // Iterates all entries instead of a key lookup; at most one key can match, so the view
             // is rebuilt once.
             foreach (var doc in droppedFiles)
             {
                 if (itemSelected == doc.Key)
                 {
-                    fileDropped = doc.Value;
-                    mainpage.dfvMainView.UpdateView(fileDropped, itemSelected);
+                    mainpage.dfvMainView.UpdateView(doc.Value, itemSelected);
                 }
             }
 
@@ -66,22 +63,22 @@ namespace DataFilesViewer
 
             // The array is null when the drop is not a file list, and such a drop ends here.
             if (droppedFileInfoArray == null) return;
-            foreach (FileInfo fileInfoFrontloaded in droppedFileInfoArray)
+            foreach (FileInfo droppedFileInfo in droppedFileInfoArray)
             {
                 // Case-insensitive suffix check, so a name ending in "XLSX" is read as well.
-                if (fileInfoFrontloaded.Name.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
+                if (droppedFileInfo.Name.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
                 {
                     // attempting to parse the file:
-                    XLSXReader xlsxConverter = new XLSXReader(fileInfoFrontloaded);
+                    XLSXReader xlsxReader = new XLSXReader(droppedFileInfo);
                     // The result is unused here; the sheet list is read again when the tree is
                     // filled.
-                    var subItems = xlsxConverter.GetListSubItems();
+                    var subItems = xlsxReader.GetListSubItems();
 
                     //saving to local dictionary:
                     if (droppedFiles == null) droppedFiles = new Dictionary<string, IFileDropFormat>();
                     // The reader is stored as the file's data source, and the first file with a
                     // given name wins.
-                    if (!droppedFiles.ContainsKey(fileInfoFrontloaded.Name)) droppedFiles.Add(fileInfoFrontloaded.Name, xlsxConverter);
+                    if (!droppedFiles.ContainsKey(droppedFileInfo.Name)) droppedFiles.Add(droppedFileInfo.Name, xlsxReader);
                 }
             }
 
