@@ -97,7 +97,7 @@ namespace DataFilesViewer.Controls
 
             // attaching the listener to the cell event:
             MainGridElement.SelectionChanged += new SelectionChangedEventHandler(MainGrid_selectionChanged);
-            MainGridElement.MouseLeftButtonDown += new MouseButtonEventHandler(MaingGrid_mouseLeftButtonDown);
+            MainGridElement.MouseLeftButtonDown += new MouseButtonEventHandler(MainGrid_mouseLeftButtonDown);
             MainGridElement.DragEnter += new System.Windows.DragEventHandler(doDragEnter);
             MainGridElement.Drop += new System.Windows.DragEventHandler(doDrop);
 
@@ -128,7 +128,7 @@ namespace DataFilesViewer.Controls
             IList list = MainGridElement.SelectedItems;
         }
 
-        void MaingGrid_mouseLeftButtonDown(Object sender, MouseButtonEventArgs e)
+        void MainGrid_mouseLeftButtonDown(Object sender, MouseButtonEventArgs e)
         {
         }
 
@@ -176,7 +176,7 @@ namespace DataFilesViewer.Controls
                 // Any failure reading the first row leaves the grid with no columns.
                 try
                 {
-                    dictHeader = (System.Collections.IDictionary)list.First();
+                    dictHeader = list.First();
                 }
                 catch { return; }
                 // The first row is the header row: each key becomes a binding path and each value
