@@ -647,8 +647,8 @@ namespace InteractChartLib
             // Column layout is taken from the first row's runtime type. Every row is then read
             // through its own type's property list by the same index, so all rows must share that
             // property order.
-            PropertyInfo[] PropertyInfos = droppedDataEnumerator.Current.Item.GetType().GetProperties();
-            int total = PropertyInfos.Count();
+            PropertyInfo[] propertyInfos = droppedDataEnumerator.Current.Item.GetType().GetProperties();
+            int total = propertyInfos.Count();
 
             // The collections of earlier drops and builds are dropped, and one is made per Y
             // property, so each of them becomes one series further down.
@@ -658,8 +658,8 @@ namespace InteractChartLib
                 _dynItemsSource.Add(new ObservableCollection<Pair>());
             }
 
-            object current1 = Double.NaN;
-            object current2 = Double.NaN;
+            object currentX = Double.NaN;
+            object currentY = Double.NaN;
             double maxX = Double.NaN, minX = Double.NaN, maxY = Double.NaN, minY = Double.NaN;
             foreach (Selection row in droppedData)
             {
@@ -673,7 +673,7 @@ namespace InteractChartLib
                         // and max.
                         if (i == 0)
                         {
-                            current1 = value;
+                            currentX = value;
                             minX = double.IsNaN(minX) ? value : minX;
                             minX = minX > value ? value : minX;
                             maxX = double.IsNaN(maxX) ? value : maxX;
@@ -681,7 +681,7 @@ namespace InteractChartLib
                         }
                         else
                         {
-                            current2 = value;
+                            currentY = value;
                             minY = double.IsNaN(minY) ? value : minY;
                             minY = minY > value ? value : minY;
                             maxY = double.IsNaN(maxY) ? value : maxY;
@@ -689,14 +689,14 @@ namespace InteractChartLib
 
                             // Each Y value is paired with the latest X. After an unconvertible
                             // field that X is NaN.
-                            Pair p = new Pair() { First = current1, Second = current2 };
+                            Pair p = new Pair() { First = currentX, Second = currentY };
                             _dynItemsSource[i - 1].Add(p);
                         }
                     }
                     else
                     {
                         // A non-numeric field resets the shared X to NaN, whatever the index.
-                        current1 = Double.NaN;
+                        currentX = Double.NaN;
                     }
 
 
@@ -737,7 +737,7 @@ namespace InteractChartLib
             MainChartElement.Series.Clear();
 
             int i1 = 0;
-            foreach (ObservableCollection<Pair> LIDC in _dynItemsSource)
+            foreach (ObservableCollection<Pair> points in _dynItemsSource)
             {
                 // The random suffix keeps series names distinct across drops, since the index
                 // alone repeats.
@@ -748,7 +748,7 @@ namespace InteractChartLib
                 {
                     Name = "Serie" + i1.ToString() + randomInt.ToString(),
                     Title = "",
-                    ItemsSource = LIDC,
+                    ItemsSource = points,
                     IndependentValueBinding = new Binding("First"),
                     DependentValueBinding = new Binding("Second")
                 };
@@ -770,24 +770,23 @@ namespace InteractChartLib
             double val;
             IEnumerable<IDictionary> tabular = FileDropped.GetData(ItemSelected);
 
-            ListBoxItem indepItem = (ListBoxItem)DependentValueElement.SelectedItem;
-            // The key of the IndependentValueElement selection feeds X (First), and the key of the
-            // DependentValueElement selection feeds Y (Second). The DependentValueElement item
-            // also supplies the series title.
-            ListBoxItem depItem = (ListBoxItem)IndependentValueElement.SelectedItem;
+            ListBoxItem depItem = (ListBoxItem)DependentValueElement.SelectedItem;
+            // The key of the independent selection feeds X (First), and the key of the dependent
+            // selection feeds Y (Second). The dependent item also supplies the series title.
+            ListBoxItem indepItem = (ListBoxItem)IndependentValueElement.SelectedItem;
 
             // Nothing is drawn until both columns are chosen.
-            if (indepItem == null || depItem == null)
+            if (depItem == null || indepItem == null)
                 return;
 
-            object keyIndepItem = indepItem.DataContext;
             object keyDepItem = depItem.DataContext;
-            // This is read for both column keys, but only one series type is built either way.
+            object keyIndepItem = indepItem.DataContext;
+            // Only line series are built, so the chosen type is read but not used further.
             string serieType = GraphTypeElement.SelectedValue.ToString();
             
-            ObservableCollection<Pair> LID = new ObservableCollection<Pair>();
+            ObservableCollection<Pair> points = new ObservableCollection<Pair>();
            
-            object current1 = Double.NaN, current2 = Double.NaN;
+            object currentX = Double.NaN, currentY = Double.NaN;
             double maxX = Double.NaN, minX=Double.NaN, maxY = Double.NaN, minY = Double.NaN;
 
             // Empties the existing collections so series bound to them clear as well.
@@ -804,11 +803,11 @@ namespace InteractChartLib
 
                     // Keys are compared with Equals, so they must match the first row's keys
                     // exactly.
-                    if (item.Key.Equals(keyDepItem))
+                    if (item.Key.Equals(keyIndepItem))
                     {
                         if (ComparerHelper.TryConvertToDouble(item.Value, out val))
                         {
-                            current1 = val;
+                            currentX = val;
                             minX = double.IsNaN(minX) ? val : minX;
                             minX = minX > val ? val : minX;
                             maxX = double.IsNaN(maxX) ? val : maxX;
@@ -818,15 +817,15 @@ namespace InteractChartLib
                         {
                             // An unconvertible cell yields NaN for that point, so a stale value
                             // from an earlier row is not reused.
-                            current1 = Double.NaN;
+                            currentX = Double.NaN;
                         }
                     }
 
-                    if (item.Key.Equals(keyIndepItem))
+                    if (item.Key.Equals(keyDepItem))
                     {
                         if (ComparerHelper.TryConvertToDouble(item.Value, out val))
                         {
-                            current2 = val;
+                            currentY = val;
                             minY = double.IsNaN(minY) ? val : minY;
                             minY = minY > val ? val : minY;
                             maxY = double.IsNaN(maxY) ? val : maxY;
@@ -834,20 +833,20 @@ namespace InteractChartLib
                         }
                         else
                         {
-                            current2 = Double.NaN;
+                            currentY = Double.NaN;
                         }
                     }
                 }
 
                 // One point per row, even when a column is missing. A missing cell keeps the
                 // previous row's value.
-                LID.Add(new Pair() { First = current1, Second = current2 });
+                points.Add(new Pair() { First = currentX, Second = currentY });
 
             }
 
             // The collection is also kept in _dynItemsSource, so a later build will clear it and a
             // later drop will let it go.
-            _dynItemsSource.Add(LID);
+            _dynItemsSource.Add(points);
 
             MainChartElement.Axes.Clear();
 
@@ -877,9 +876,9 @@ namespace InteractChartLib
             // Add it to the chart
             LineSeries ls = new LineSeries()
             {
-                Name = keyIndepItem.ToString() + keyDepItem.ToString(),
-                Title = ((ContentControl)indepItem).Content,
-                ItemsSource = LID,
+                Name = keyDepItem.ToString() + keyIndepItem.ToString(),
+                Title = ((ContentControl)depItem).Content,
+                ItemsSource = points,
                 IndependentValueBinding = new Binding("First"),
                 DependentValueBinding = new Binding("Second")
             };
@@ -891,7 +890,7 @@ namespace InteractChartLib
             MainChartElement.LegendTitle = "Legend";
 
             // Attach the binding to the chart
-            MainChartElement.DataContext = LID;
+            MainChartElement.DataContext = points;
 
         }
 
