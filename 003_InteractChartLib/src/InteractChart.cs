@@ -877,7 +877,7 @@ namespace InteractChartLib
             LineSeries ls = new LineSeries()
             {
                 Name = keyDepItem.ToString() + keyIndepItem.ToString(),
-                Title = ((ContentControl)depItem).Content,
+                Title = depItem.Content,
                 ItemsSource = points,
                 IndependentValueBinding = new Binding("First"),
                 DependentValueBinding = new Binding("Second")
@@ -954,22 +954,22 @@ namespace InteractChartLib
             LinearAxis axisY = MainChartElement.Axes[1] as LinearAxis;
 
             // Current data span on each axis, from the axis's actual range.
-            double width = Math.Abs(Convert.ToDouble(((LinearAxis)MainChartElement.Axes[0]).ActualMaximum - ((LinearAxis)MainChartElement.Axes[0]).ActualMinimum));
-            double height = Math.Abs(Convert.ToDouble(((LinearAxis)MainChartElement.Axes[1]).ActualMaximum - ((LinearAxis)MainChartElement.Axes[1]).ActualMinimum));
+            double width = Math.Abs(Convert.ToDouble(axisX.ActualMaximum - axisX.ActualMinimum));
+            double height = Math.Abs(Convert.ToDouble(axisY.ActualMaximum - axisY.ActualMinimum));
 
             // The plot-area pixel position of the absolute axis maximum serves as the pixel
             // extent. Dividing data span by it gives data units per pixel. A span of 100 over 400
             // px gives 0.25 per pixel.
-            double ptWidth = Math.Abs(((LinearAxis)MainChartElement.Axes[0]).GetPlotAreaCoordinate(Math.Abs((double)((LinearAxis)MainChartElement.Axes[0]).ActualMaximum)).Value);
-            double ptHeight = Math.Abs(((LinearAxis)MainChartElement.Axes[1]).GetPlotAreaCoordinate(Math.Abs((double)((LinearAxis)MainChartElement.Axes[1]).ActualMaximum)).Value);
+            double ptWidth = Math.Abs(axisX.GetPlotAreaCoordinate(Math.Abs((double)axisX.ActualMaximum)).Value);
+            double ptHeight = Math.Abs(axisY.GetPlotAreaCoordinate(Math.Abs((double)axisY.ActualMaximum)).Value);
 
             double scaleValueX = width / ptWidth;
             double scaleValueY = height / ptHeight;
 
             // Pixel position of data value 0 on each axis, subtracted so pixels are measured from
             // the data origin.
-            double x0 = ((LinearAxis)MainChartElement.Axes[0]).GetPlotAreaCoordinate(0d).Value;
-            double y0 = ((LinearAxis)MainChartElement.Axes[1]).GetPlotAreaCoordinate(0d).Value;
+            double x0 = axisX.GetPlotAreaCoordinate(0d).Value;
+            double y0 = axisY.GetPlotAreaCoordinate(0d).Value;
 
             axisX.Minimum = (Math.Min(startPoint.X, mousePos.X) - x0) * scaleValueX;
             axisX.Maximum = (Math.Max(startPoint.X, mousePos.X) - x0) * scaleValueX;
@@ -990,7 +990,6 @@ namespace InteractChartLib
         /// </summary>
         private void ScaleChart(Point ptClicked, double scaleFactor)
         {
-            LineSeries serie = MainChartElement.Series[0] as LineSeries;
             LinearAxis axisX = MainChartElement.Axes[0] as LinearAxis;
             LinearAxis axisY = MainChartElement.Axes[1] as LinearAxis;
 
@@ -1008,7 +1007,7 @@ namespace InteractChartLib
             double y0 = axisY.GetPlotAreaCoordinate(0d).Value;
             // Pixel height of the Y maximum, used to flip the downward pixel Y into an upward data
             // Y.
-            double yMaxPlotArea = Math.Abs(((LinearAxis)MainChartElement.Axes[1]).GetPlotAreaCoordinate(Math.Abs((double)((LinearAxis)MainChartElement.Axes[1]).ActualMaximum.Value)).Value);
+            double yMaxPlotArea = Math.Abs(axisY.GetPlotAreaCoordinate(Math.Abs(axisY.ActualMaximum.Value)).Value);
 
             // The clicked pixel, converted to a data value, becomes the midpoint of the new range.
             axisX.Minimum = (ptClicked.X - x0) * numUnitX - scaleX / 2;
@@ -1060,7 +1059,7 @@ namespace InteractChartLib
             LineSeries serie = MainChartElement.Series[0] as LineSeries;
             Point ptZero = new Point(0, 0);
             // The series origin in canvas coordinates gives the offset to add.
-            GeneralTransform trans = ((FrameworkElement)serie).TransformToVisual(MainCanvasChartElement);
+            GeneralTransform trans = serie.TransformToVisual(MainCanvasChartElement);
             Point start = trans.Transform(ptZero);
 
             double curX = ptLS.X + start.X;
